@@ -17,6 +17,7 @@ using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
 using Zentevik.EvvaVex.Public.Interfaces.Miscellaneous;
 using Zentevik.EvvaVex.Public.Utilities.Base;
+using RepresentationDicom = Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.DicomRepresentation;
 
 #endregion
 
