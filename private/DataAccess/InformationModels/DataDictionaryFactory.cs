@@ -98,7 +98,10 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.InformationModels
       }
     }//method ReadLines
 
-    private static uint ParseTag( string word )
+    /// <summary>
+    /// Gives the tag of its "0xGGGGEEEE" form.
+    /// </summary>
+    internal static uint ParseTag( string word )
     {
       if ( !word.StartsWith( "0x", StringComparison.OrdinalIgnoreCase ) || ( word.Length != 10 ) )
       {

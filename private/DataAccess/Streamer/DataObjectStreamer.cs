@@ -188,6 +188,14 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.Streamer
     }
 
     /// <summary>
+    /// Gives the "0xGGGGEEEE" form of a tag.
+    /// </summary>
+    protected static string TagWord( uint tag )
+    {
+      return "0x" + tag.ToString( "X8", CultureInfo.InvariantCulture );
+    }
+
+    /// <summary>
     /// Names a PMS representation ("-": not set).
     /// </summary>
     protected static string PmsName( int pmsVR )

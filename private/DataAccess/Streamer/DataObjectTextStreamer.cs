@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+using Zentevik.EvvaVex.Private.Base.DataAccess.InformationModels;
 using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 
@@ -38,7 +39,7 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.Streamer
         StringBuilder line = new StringBuilder();
         if ( isWritingTagNumber || ( record.Name == null ) )
         {
-          line.Append( "0x" ).Append( tag.ToString( "X8", CultureInfo.InvariantCulture ) ).Append( ' ' );
+          line.Append( TagWord( tag ) ).Append( ' ' );
         }
         if ( record.Name != null )
         {
@@ -95,7 +96,7 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.Streamer
           throw new FailException( "Malformed attribute line: " + line );
         }
         bool hasTag = words[0].StartsWith( "0x", StringComparison.Ordinal );
-        uint tag = hasTag ? UInt32.Parse( words[0].Substring( 2 ), NumberStyles.HexNumber, CultureInfo.InvariantCulture ) : TagOf( words[0] );
+        uint tag = hasTag ? DataDictionaryFactory.ParseTag( words[0] ) : TagOf( words[0] );
         int representationAt = hasTag ? ( separator % 2 == 1 ? 1 : 2 ) : 1;
         bool hasRepresentation = separator - representationAt == 2;
         int pmsVR, dicomVR;
