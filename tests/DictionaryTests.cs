@@ -10,7 +10,7 @@ using Dict = Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary.Dictiona
 
 public class DictionaryTests
 {
-  internal const uint StudyCode = 0x00110001, Items = 0x00110002, Count = 0x00110003;
+  internal const uint Items = 0x00110002, Count = 0x00110003;
 
   /// <summary>Writes a model of three attributes and three object types into a new folder.</summary>
   internal static string WriteModel( string attributes )
