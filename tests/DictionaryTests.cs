@@ -123,7 +123,13 @@ public class DictionaryTests
     Assert.Equal( "Items", combined[Items].Name );
     Assert.Equal( "PatientID", combined[0x00100020].Name );
     Assert.Equal( "Base", combined.GetObjectTypeDefinition( "Derived" ).Super.Name );
-    Assert.Null( Dict.GetAttributeDefinition( "PatientID", combined, false ) );
+    Assert.Equal( "PatientID", Dict.GetAttributeDefinition( "PatientID", combined, false ).Name );
+    Assert.Equal( "PatientName", Dict.GetAttributeDefinition( "PatientName", Dict.PIIMDICOMDictionary, false ).Name );
+    Assert.Equal( "HostName", Dict.GetAttributeDefinition( "HostName", Dict.PIMMultiDictionary, false ).Name );
+    IDataDictionary renaming = Dict.CombineDictionaries( Dict.ReadDataDictionary(
+      WriteModel( "0x00100010 OwnPatientName IString PN\n" ), "Models/TestIndex.apf", null ), Dict.DICOMDictionary );
+    Assert.Equal( "OwnPatientName", Dict.GetAttributeDefinition( "OwnPatientName", renaming, false ).Name );
+    Assert.Null( Dict.GetAttributeDefinition( "PatientName", renaming, false ) );
     Assert.Same( own, Dict.CombineDictionaries( own, null ) );
     Assert.Same( own, Dict.CombineDictionaries( null, own ) );
     Assert.Equal( "PatientName", Dict.PIIMDICOMDictionary[0x00100010].Name );

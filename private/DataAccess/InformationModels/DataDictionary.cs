@@ -121,7 +121,8 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.InformationModels
 
   /// <summary>
   /// A primary dictionary with secondaries: every look-up goes to the primary, then to each secondary
-  /// in the order added. AlwaysUseSecondary joins the secondaries' definitions into AllAttributeDefinitions.
+  /// in the order added. AllAttributeDefinitions lists a secondary's definition where no earlier dictionary
+  /// defines its tag, or always with AlwaysUseSecondary.
   /// </summary>
   public class MultiDataDictionary : IMultiDataDictionary, IGetNestedObjectTypeDefinition
   {
@@ -169,11 +170,20 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.InformationModels
       get
       {
         ArrayList all = new ArrayList();
-        for ( int i = 0; i < dictionaries.Count && ( i == 0 || alwaysUseSecondary ); i++ )
+        for ( int i = 0; i < dictionaries.Count; i++ )
         {
-          if ( dictionaries[i] != null )
+          if ( dictionaries[i] == null )
           {
-            all.AddRange( dictionaries[i].AllAttributeDefinitions );
+            continue;
+          }
+          foreach ( IDataAttributeDefinition definition in dictionaries[i].AllAttributeDefinitions )
+          {
+            // without AlwaysUseSecondary a secondary's definition is listed only where its tag resolves to it
+            DataAttributeDefinition withTag = definition as DataAttributeDefinition;
+            if ( i == 0 || alwaysUseSecondary || withTag == null || this[withTag.Tag] == definition )
+            {
+              all.Add( definition );
+            }
           }
         }
         return all;
