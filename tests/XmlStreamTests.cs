@@ -2,6 +2,7 @@ using System.IO;
 using System.Xml;
 using Xunit;
 using Zentevik.EvvaVex.Private.Interfaces.DataAccess.DataObject;
+using Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Config;
 using Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream;
 using Zentevik.EvvaVex.Public.Exceptions;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
@@ -55,6 +56,14 @@ public class XmlStreamTests
     Assert.Equal( "1.2.3.1", DOT.GetStringValue( DOT.GetDataObjectArrayValue( read, 0x00081140 )[1], 0x00081155 ) );
     Assert.True( read.HasAttribute( 0x7FE00010 ) );
     Assert.Null( DOT.GetBulkDataValue( read, 0x7FE00010 ) );
+
+    // names the CONFIG and DICOM models share come back under the same tag
+    IDataObject localSystem = DOT.CopyDataObject( ConfigAccessLayer.LocalSystem, Dict.ConfigDictionary, "DEFAULT" );
+    DataObjectXMLStream.WriteDataObjectToXMLFile( localSystem, null, file, null, true, false );
+    using ( Stream stream = File.OpenRead( file ) )
+    {
+      Assert.Equal( localSystem.AttributeTags, DataObjectXMLStream.ReadDataObjectsFromXMLStream( stream, null ).AttributeTags );
+    }
   }
 
   [Fact]

@@ -23,7 +23,7 @@ namespace Zentevik.EvvaVex.Private.Base.Utilities.Config
     private const string LocalDICOMNetworkID = "LOCAL_DICOM_NETWORK";
     private const uint RepositoryDefinitionsTag = 0x7E010010;
     private const uint RepositoryIDTag = 0x7E010011;
-    private const uint ImplementationClassUIDTag = 0x7E010014;
+    private const uint ImplementationClassUIDTag = 0x00020012;
     private const uint EquipmentDeviceSerialNumberTag = 0x7E010015;
 
     private readonly ConfigurationRepositoryObject repository;
