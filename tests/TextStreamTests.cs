@@ -31,7 +31,7 @@ public class TextStreamTests
     DOT.SetSingleArrayValue( o, 13, new[] { 1e-20f, 3f } );
     DOT.SetDoubleValue( o, 14, 0.1 );
     DOT.SetDoubleArrayValue( o, 15, new[] { Math.PI, -1e300 } );
-    DOT.SetStringValue( o, 0x00100010, "Doe^John \"Q\" \\ x\ny", 14 );
+    DOT.SetStringValue( o, 0x00100010, "Doe^John \"Q\" \\ x\ny\rz\r\n", 14 );
     DOT.SetStringArrayValue( o, 17, new[] { "a b", null, "" } );
     DOT.SetDataROIDValue( o, 18, "roid-18" );
     DOT.SetDataROIDArrayValue( o, 19, new[] { "r1", "r2" } );
@@ -66,7 +66,7 @@ public class TextStreamTests
         DOT.GetStringRepresentationOfValue( actual.GetAttributeValue( tag ), true ) );
     }
     Assert.Equal( "ReferencedImageItem", DOT.GetDataObjectArrayValue( actual, 0x00081140 )[0].Type );
-    Assert.Equal( "Doe^John \"Q\" \\ x\ny", DOT.GetStringValue( actual, 0x00100010 ) );
+    Assert.Equal( "Doe^John \"Q\" \\ x\ny\rz\r\n", DOT.GetStringValue( actual, 0x00100010 ) );
     Assert.Equal( new[] { "a b", null, "" }, DOT.GetStringArrayValue( actual, 17 ) );
     Assert.Equal( 0.1f, DOT.GetSingleValue( actual, 12 ) );
     Assert.Equal( new[] { Math.PI, -1e300 }, DOT.GetDoubleArrayValue( actual, 15 ) );

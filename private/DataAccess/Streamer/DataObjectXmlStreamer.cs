@@ -48,7 +48,7 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.Streamer
         document.Add( new XDocumentType( "DataObject", null, null, Dtd ) );
       }
       document.Add( Element( dataObject ) );
-      using ( XmlWriter xml = XmlWriter.Create( writer, new XmlWriterSettings { Indent = true } ) )
+      using ( XmlWriter xml = XmlWriter.Create( writer, new XmlWriterSettings { Indent = true, NewLineHandling = NewLineHandling.Entitize } ) )
       {
         document.Save( xml );
       }
