@@ -103,6 +103,13 @@ public class TextStreamTests
     }
   }
 
+  /// <summary>A persistent data object read from text, to be nested in another.</summary>
+  internal static IPersistentDataObject Series()
+  {
+    return DataObjectTextStream.ReadPersistentDataObjectFromTextStream( new MemoryStream(
+      System.Text.Encoding.UTF8.GetBytes( "DataObject \"Series\" \"ROID-3\"\nEnd\n" ) ), null );
+  }
+
   [Fact]
   public void HierarchicalReadsGiveParentsAndPersistentReadsTheROID()
   {
@@ -114,10 +121,12 @@ public class TextStreamTests
 
     IPersistentDataObject persistent = Fill( DOT.CreatePersistentDataObject( (string)null ) );
     ( (IPersistentDataObjectInit)persistent ).ROID = "ROID \"1\"";
+    DOT.SetDataObjectValue( persistent, 24, Series() );
     string text = DataObjectTextStream.WritePersistentDataObjectToTextString( persistent, null );
     IPersistentDataObject readPersistent = DataObjectTextStream.ReadPersistentDataObjectFromTextStream( new MemoryStream(
       System.Text.Encoding.UTF8.GetBytes( text ) ), null );
     Assert.Equal( "ROID \"1\"", readPersistent.ROID );
+    Assert.Equal( "ROID-3", ( (IPersistentDataObject)DOT.GetDataObjectValue( readPersistent, 24 ) ).ROID );
     AssertSame( persistent, readPersistent, false );
     string file = Path.GetTempFileName();
     DataObjectTextStream.WritePersistentDataObjectToTextFile( persistent, null, File.Create( file ), null );

@@ -92,10 +92,12 @@ public class XmlStreamTests
 
     IPersistentDataObject persistent = TextStreamTests.Fill( DOT.CreatePersistentDataObject( (string)null ) );
     ( (IPersistentDataObjectInit)persistent ).ROID = "roid-7";
+    DOT.SetDataObjectValue( persistent, 24, TextStreamTests.Series() );
     string xml = DataObjectXMLStream.WritePersistentDataObjectToXMLString( persistent, null, null );
     IPersistentDataObject readPersistent = DataObjectXMLStream.ReadPersistentDataObjectFromXMLStream(
       new MemoryStream( System.Text.Encoding.UTF8.GetBytes( xml ) ), null );
     Assert.Equal( "roid-7", readPersistent.ROID );
+    Assert.Equal( "ROID-3", ( (IPersistentDataObject)DOT.GetDataObjectValue( readPersistent, 24 ) ).ROID );
     MemoryStream stream = new MemoryStream();
     DataObjectXMLStream.WritePersistentDataObjectToXMLFile( persistent, null, stream, null );
     readPersistent = DataObjectXMLStream.ReadPersistentDataObjectFromXMLStream( new MemoryStream( stream.ToArray() ), null );

@@ -104,15 +104,21 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.Streamer
     #region Shared by the formats
 
     /// <summary>
-    /// Initialises a data object read: its type, the dictionary and (persistent) its ROID.
+    /// Initialises a data object read: its type, the dictionary and (persistent) its ROID. A nested data object
+    /// (dataObject null) is made by createNested, or is persistent when it carries a ROID.
     /// </summary>
-    protected void Init( DataObject.DataObject dataObject, string type, string roid )
+    protected DataObject.DataObject Init( DataObject.DataObject dataObject, Func<DataObject.DataObject> createNested, string type, string roid )
     {
+      if ( dataObject == null )
+      {
+        dataObject = ( roid != null ) ? new PersistentDataObject() : createNested();
+      }
       dataObject.Init( type, dictionary );
       if ( dataObject is PersistentDataObject )
       {
         ( (PersistentDataObject)dataObject ).ROID = roid;
       }
+      return dataObject;
     }
 
     /// <summary>

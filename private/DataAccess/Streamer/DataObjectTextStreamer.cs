@@ -86,7 +86,7 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.Streamer
       {
         throw new FailException( "Expected: DataObject \"Type\" [\"ROID\"]" );
       }
-      Init( dataObject, Unquote( header[1] ), ( header.Count > 2 ) ? Unquote( header[2] ) : null );
+      dataObject = Init( dataObject, createNested, Unquote( header[1] ), ( header.Count > 2 ) ? Unquote( header[2] ) : null );
       for ( string line = NextLine( reader ); line.Trim() != "End"; line = NextLine( reader ) )
       {
         List<string> words = Words( line );
@@ -111,7 +111,7 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.Streamer
           IDataObject[] nested = new IDataObject[Int32.Parse( values[0], CultureInfo.InvariantCulture )];
           for ( int i = 0; i < nested.Length; i++ )
           {
-            nested[i] = ReadObject( reader, createNested(), createNested );
+            nested[i] = ReadObject( reader, null, createNested );
           }
           dataObject.SetDataObject( tag, pmsVR, dicomVR, nested );
         }

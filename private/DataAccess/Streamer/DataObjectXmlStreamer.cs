@@ -104,7 +104,7 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.Streamer
         throw new FailException( "Expected a DataObject element, not " + element.Name );
       }
       string type = (string)element.Attribute( "type" );
-      Init( dataObject, String.IsNullOrEmpty( type ) ? null : type, (string)element.Attribute( "roid" ) );
+      dataObject = Init( dataObject, createNested, String.IsNullOrEmpty( type ) ? null : type, (string)element.Attribute( "roid" ) );
       foreach ( XElement attribute in element.Elements( "Attribute" ) )
       {
         string tagWord = (string)attribute.Attribute( "tag" );
@@ -119,7 +119,7 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.Streamer
         List<IDataObject> nested = new List<IDataObject>();
         foreach ( XElement nestedElement in attribute.Elements( "DataObject" ) )
         {
-          nested.Add( ReadObject( nestedElement, createNested(), createNested ) );
+          nested.Add( ReadObject( nestedElement, null, createNested ) );
         }
         List<string> values = new List<string>();
         foreach ( XElement value in attribute.Elements( "Value" ) )
