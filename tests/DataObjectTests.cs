@@ -43,6 +43,16 @@ public class DataObjectTests
     public IBulkData CreateBulkData( long size ) { return new BulkData( size ); }
   }
 
+  /// <summary>A caller's file-mapped byte array.</summary>
+  private sealed class MappedBytes : IByteArray, IFileMappedArray
+  {
+    private readonly byte[] bytes = { 7, 8, 9 };
+    public int NrOfElements { get { return bytes.Length; } }
+    public int Capacity { get { return bytes.Length; } }
+    public byte this[int index] { get { return bytes[index]; } }
+    public byte[] GetElementsRange( int first, int last ) { return bytes[first..( last + 1 )]; }
+  }
+
   /// <summary>A DICOM data object: patient name, rows, a referenced image sequence of two items and pixel data.</summary>
   internal static IDataObject CreateImage()
   {
@@ -331,6 +341,8 @@ public class DataObjectTests
     Assert.Equal( "ReferencedImageItem", DOT.GetDataObjectArrayValue( target, RefImages )[0].Type );
     FailException fail = Assert.Throws<FailException>( () => DOT.SetAttribute( target, 6, 99, new BulkData( 1 ), null ) );
     Assert.Contains( "pmsVR 99", fail.Message );
+    DOT.SetAttribute( target, 6, (int)PmsRepresentation.ByteArray, new MappedBytes(), null );
+    Assert.Equal( new byte[] { 7, 8, 9 }, DOT.GetByteArrayValue( target, 6 ) );
     Assert.Throws<ArgumentNullException>( () => DOT.SetAttribute( target, 6, 1, null, null ) );
   }
 

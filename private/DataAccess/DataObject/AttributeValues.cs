@@ -184,6 +184,11 @@ namespace Zentevik.EvvaVex.Private.Base.DataAccess.DataObject
       {
         return new IBulkData[] { (IBulkData)value };
       }
+      if ( value is IByteArray )
+      {
+        // a caller's byte array, such as a file-mapped one: its bytes
+        return ( value.NrOfElements > 0 ) ? ( (IByteArray)value ).GetElementsRange( 0, value.NrOfElements - 1 ) : new byte[0];
+      }
       throw new FailException( "Unsupported attribute value class " + value.GetType().FullName );
     }//method ValuesOf
   }//class AttributeValues
