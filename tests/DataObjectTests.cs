@@ -268,12 +268,18 @@ public class DataObjectTests
     Assert.NotSame( DOT.GetBulkDataValue( image, PixelData ), copied );
     Assert.Equal( "3{1, 2, 3}", DOT.GetStringRepresentationOfValue( copied, true ) );
     Assert.Equal( 12, copy.GetAttribute( PixelData ).DICOMRepresentation );
-    Assert.Equal( 3, cluster.Extended );
-    Assert.Equal( 1, available );
+    Assert.Equal( 4194304, cluster.Extended );
+    Assert.Equal( 4194302, available );
     available = 10;
     copy = DOT.CreateDataObject( image, new Factory(), cluster, ref available, null, new TagSet( Rows ) );
-    Assert.Equal( 3, cluster.Extended );
+    Assert.Equal( 4194304, cluster.Extended );
     Assert.Equal( 7, available );
+    // a bulk larger than the 4 MiB step extends the cluster by its whole size
+    DOT.SetBulkDataValue( image, PixelData, new BulkData( 5 << 20 ), 12 );
+    available = 0;
+    DOT.CopyDataObject( image, new Factory(), cluster, ref available, null, null );
+    Assert.Equal( 4194304 + ( 5 << 20 ), cluster.Extended );
+    Assert.Equal( 0, available );
     Assert.False( copy.HasAttribute( Rows ) );
     DOT.SetBulkDataValue( image, PixelData, null, -1 );
     copy = DOT.CreateDataObject( image, new Factory(), cluster, ref available, null, null );

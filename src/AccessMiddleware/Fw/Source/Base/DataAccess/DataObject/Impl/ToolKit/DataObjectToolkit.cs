@@ -2448,7 +2448,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
                                     if (available < size)
                                     {
-                                        long extendSize = Math.Min(
+                                        long extendSize = Math.Max(
                                             4194304L,
                                             size
                                         );
