@@ -46,6 +46,14 @@ public class ConfigurationTests
       Assert.True( uids.Add( uid ) );
     }
     Assert.Contains( uids, u => u.Substring( prefix.Length ).Contains( '.' ) );
+    // the time part counts UTC milliseconds since 1970, whatever the local time zone
+    string zone = System.Environment.GetEnvironmentVariable( "TZ" );
+    System.Environment.SetEnvironmentVariable( "TZ", "Asia/Tokyo" );
+    System.TimeZoneInfo.ClearCachedData();
+    uid = DicomUIDGenerator.DicomUID;
+    System.Environment.SetEnvironmentVariable( "TZ", zone );
+    System.TimeZoneInfo.ClearCachedData();
+    Assert.InRange( long.Parse( uid.Substring( prefix.Length ).Split( '.' )[0] ) - System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), -60000, 0 );
     DicomUIDGenerator.Init( "1.2.3", "4" );
     Assert.StartsWith( "1.2.3.4.1.", DicomUIDGenerator.DicomUID );
     Assert.Throws<FailException>( () => DicomUIDGenerator.Init( "1.2.3", null ) );
