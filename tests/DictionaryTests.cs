@@ -66,6 +66,15 @@ public class DictionaryTests
     Assert.Equal( "DICOM_Study_Code", Dict.GetAttributeDefinition( "study_code ", dictionary, true ).Name );
     Assert.Equal( "DICOM_Study_Code", Dict.GetAttributeDefinition( "DICOMSTUDYCODE", dictionary, true ).Name );
     Assert.Null( Dict.GetAttributeDefinition( "Items", null, true ) );
+
+    // threads looking up names in more dictionaries than the caches hold
+    IDataDictionary[] dictionaries = new IDataDictionary[16];
+    for ( int i = 0; i < dictionaries.Length; i++ )
+    {
+      dictionaries[i] = Dict.CombineDictionaries( dictionary, Dict.DICOMDictionary );
+    }
+    System.Threading.Tasks.Parallel.For( 0, 50000, i =>
+      Assert.Equal( "DICOM_Study_Code", Dict.GetAttributeDefinition( ( i % 2 == 0 ) ? "DICOM_Study_Code" : "studycode", dictionaries[i % 16], true ).Name ) );
   }
 
   [Fact]

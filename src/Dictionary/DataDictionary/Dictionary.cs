@@ -627,39 +627,42 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
         return def;
       }
 
-      Dictionary<string, IDataAttributeDefinition> dictionaryNames = null;
-      if ( !dictionaries.TryGetValue( dictionary, out dictionaryNames ) )
+      lock ( typeof( Dictionary ) )
       {
-        dictionaryNames = GetAttributeDefinitionNames( dictionary, false, null );
-        if ( dictionaries.Count >= 5 )
+        Dictionary<string, IDataAttributeDefinition> dictionaryNames = null;
+        if ( !dictionaries.TryGetValue( dictionary, out dictionaryNames ) )
         {
-          dictionaries = new Dictionary<IDataDictionary, Dictionary<string, IDataAttributeDefinition>>( 5 );
+          dictionaryNames = GetAttributeDefinitionNames( dictionary, false, null );
+          if ( dictionaries.Count >= 5 )
+          {
+            dictionaries = new Dictionary<IDataDictionary, Dictionary<string, IDataAttributeDefinition>>( 5 );
+          }
+          dictionaries[dictionary] = dictionaryNames;
         }
-        dictionaries[dictionary] = dictionaryNames;
-      }
 
-      dictionaryNames.TryGetValue( columnName, out def );
+        dictionaryNames.TryGetValue( columnName, out def );
 
-      if ( ( def != null ) || ( !expensiveFallback ) )
-      {
+        if ( ( def != null ) || ( !expensiveFallback ) )
+        {
+          return def;
+        }
+
+        String test = columnName.Trim().ToUpper( CultureInfo.InvariantCulture );
+        Dictionary<string, IDataAttributeDefinition> extendedDictionaryNames = null;
+        if ( !extendedDictionaries.TryGetValue( dictionary, out extendedDictionaryNames ) )
+        {
+          extendedDictionaryNames = GetAttributeDefinitionNames( dictionary, true, dictionaryNames );
+          if ( extendedDictionaries.Count >= 5 )
+          {
+            extendedDictionaries = new Dictionary<IDataDictionary, Dictionary<string, IDataAttributeDefinition>>( 5 );
+          }
+          extendedDictionaries[dictionary] = extendedDictionaryNames;
+          dictionaries[dictionary] = extendedDictionaryNames;
+        }
+
+        extendedDictionaryNames.TryGetValue( test, out def );
         return def;
       }
-
-      String test = columnName.Trim().ToUpper( CultureInfo.InvariantCulture );
-      Dictionary<string, IDataAttributeDefinition> extendedDictionaryNames = null;
-      if ( !extendedDictionaries.TryGetValue( dictionary, out extendedDictionaryNames ) )
-      {
-        extendedDictionaryNames = GetAttributeDefinitionNames( dictionary, true, dictionaryNames );
-        if ( extendedDictionaries.Count >= 5 )
-        {
-          extendedDictionaries = new Dictionary<IDataDictionary, Dictionary<string, IDataAttributeDefinition>>( 5 );
-        }
-        extendedDictionaries[dictionary] = extendedDictionaryNames;
-        dictionaries[dictionary] = extendedDictionaryNames;
-      }
-
-      extendedDictionaryNames.TryGetValue( test, out def );
-      return def;
     }//method GetAttributeDefinition
 
     /// <summary>
