@@ -17,7 +17,10 @@ public class XmlStreamTests
     IDataObject image = TextStreamTests.Fill( DOT.CreateDataObject( (string)null ) );
     string xml = DataObjectXMLStream.WriteDataObjectToXMLString( image, Dict.DICOMDictionary, null );
     Assert.Contains( "<Attribute tag=\"0x00100010\" name=\"PatientName\" pmsVR=\"IString\" dicomVR=\"PN\">", xml );
-    TextStreamTests.AssertSame( image, DataObjectXMLStream.ReadDataObjectFromXMLString( xml, null ), true );
+    IDataObject read = DataObjectXMLStream.ReadDataObjectFromXMLString( xml, null );
+    TextStreamTests.AssertSame( image, read, true );
+    // a null dictionary means the complete multi dictionary: it gives the representations of attributes not held
+    Assert.Equal( Dict.DICOMDictionary[0x00080060].DICOMRepresentation, ( (IDataObjectDictionaryAccess)read ).GetDICOMRepresentation( 0x00080060 ) );
     Assert.Null( DataObjectXMLStream.ReadDataObjectFromXMLString( null, null ) );
   }
 

@@ -161,6 +161,10 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
             if (xmlString != null)
             {
                 IDataObjectInputTextReader textReader = (IDataObjectInputTextReader) XmlStreamerBroker.CreateInstance("IDataObjectInputTextReader");
+                if (dictionary == null)
+                {
+                    dictionary = Dictionary.Dictionary.CompleteMultiDictionary;
+                }
                 //Initialize tvariables for dictionary
                 ((IDataObjectInputStreamCtl)textReader).Dictionary = dictionary;
                 // Enclose in using TextReader to ensure that it will be disposed.
