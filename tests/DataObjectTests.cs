@@ -167,6 +167,8 @@ public class DataObjectTests
     Assert.True( present );
     DOT.GetAttributeValue( o, 5, out present );
     Assert.False( present );
+    Assert.Null( DOT.GetAttributeValue( null, 3, out present ) );
+    Assert.False( present );
     Assert.Equal( 4, o.NumberOfAttributes );
     Assert.Equal( (int)PmsRepresentation.BulkData, o.GetAttribute( 4 ).PMSRepresentation );
   }

@@ -68,7 +68,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
             if (val == null)
             {
-                attributePresent = dataObject.HasAttribute(tag);
+                attributePresent = dataObject != null && dataObject.HasAttribute(tag);
             }
 
             return val;
