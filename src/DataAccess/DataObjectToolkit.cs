@@ -17,7 +17,6 @@ using Zentevik.EvvaVex.Public.Interfaces.DataAccess.DataObject;
 using Zentevik.EvvaVex.Public.Interfaces.DataAccess.InformationModels;
 using Zentevik.EvvaVex.Public.Interfaces.Miscellaneous;
 using Zentevik.EvvaVex.Public.Utilities.Base;
-using RepresentationDicom = Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess.DicomRepresentation;
 
 #endregion
 
@@ -1277,7 +1276,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetByte(tag, (int)PmsRepresentation.ByteArray, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetByte(tag, (int)PmsRepresentation.ByteArray, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetByteArrayValue(IDataObject dataObject, uint tag, byte[] attrValue, int dicomVr)
@@ -1297,7 +1296,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetInt16(tag, (int)PmsRepresentation.Int16, (int)RepresentationDicom.NotUsed, new short[] { attrValue });
+            ((IDataObjectWriteAccess)dataObject).SetInt16(tag, (int)PmsRepresentation.Int16, (int)DicomRepresentation.NotUsed, new short[] { attrValue });
         }
 
         public static void SetInt16Value(IDataObject dataObject, uint tag, short attrValue, int dicomVr)
@@ -1317,7 +1316,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetInt16(tag, (int)PmsRepresentation.Int16Array, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetInt16(tag, (int)PmsRepresentation.Int16Array, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetInt16ArrayValue(IDataObject dataObject, uint tag, short[] attrValue, int dicomVr)
@@ -1337,7 +1336,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetUInt16(tag, (int)PmsRepresentation.UInt16, (int)RepresentationDicom.NotUsed, new ushort[] { attrValue });
+            ((IDataObjectWriteAccess)dataObject).SetUInt16(tag, (int)PmsRepresentation.UInt16, (int)DicomRepresentation.NotUsed, new ushort[] { attrValue });
         }
 
         public static void SetUInt16Value(IDataObject dataObject, uint tag, ushort attrValue, int dicomVr)
@@ -1357,7 +1356,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetUInt16(tag, (int)PmsRepresentation.UInt16Array, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetUInt16(tag, (int)PmsRepresentation.UInt16Array, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetUInt16ArrayValue(IDataObject dataObject, uint tag, ushort[] attrValue, int dicomVr)
@@ -1377,7 +1376,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetInt32(tag, (int)PmsRepresentation.Int32, (int)RepresentationDicom.NotUsed, new Int32[] { attrValue });
+            ((IDataObjectWriteAccess)dataObject).SetInt32(tag, (int)PmsRepresentation.Int32, (int)DicomRepresentation.NotUsed, new Int32[] { attrValue });
         }
 
         public static void SetInt32Value(IDataObject dataObject, uint tag, int attrValue, int dicomVr)
@@ -1397,7 +1396,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetInt32(tag, (int)PmsRepresentation.Int32Array, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetInt32(tag, (int)PmsRepresentation.Int32Array, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetInt32ArrayValue(IDataObject dataObject, uint tag, int[] attrValue, int dicomVr)
@@ -1417,7 +1416,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetUInt32(tag, (int)PmsRepresentation.UInt32, (int)RepresentationDicom.NotUsed, new UInt32[] { attrValue });
+            ((IDataObjectWriteAccess)dataObject).SetUInt32(tag, (int)PmsRepresentation.UInt32, (int)DicomRepresentation.NotUsed, new UInt32[] { attrValue });
         }
 
         public static void SetUInt32Value(IDataObject dataObject, uint tag, uint attrValue, int dicomVr)
@@ -1437,7 +1436,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetUInt32(tag, (int)PmsRepresentation.UInt32Array, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetUInt32(tag, (int)PmsRepresentation.UInt32Array, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetUInt32ArrayValue(IDataObject dataObject, uint tag, uint[] attrValue, int dicomVr)
@@ -1457,7 +1456,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetSingle(tag, (int)PmsRepresentation.Single, (int)RepresentationDicom.NotUsed, new float[] { attrValue });
+            ((IDataObjectWriteAccess)dataObject).SetSingle(tag, (int)PmsRepresentation.Single, (int)DicomRepresentation.NotUsed, new float[] { attrValue });
         }
 
         public static void SetSingleValue(IDataObject dataObject, uint tag, float attrValue, int dicomVr)
@@ -1477,7 +1476,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetInt64(tag, (int)PmsRepresentation.Int64, (int)RepresentationDicom.NotUsed, new long[]{attrValue});
+            ((IDataObjectWriteAccess)dataObject).SetInt64(tag, (int)PmsRepresentation.Int64, (int)DicomRepresentation.NotUsed, new long[]{attrValue});
         }
 
         public static void SetInt64Value(IDataObject dataObject, uint tag, long attrValue, int dicomVr)
@@ -1497,7 +1496,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetInt64(tag, (int)PmsRepresentation.Int64Array, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetInt64(tag, (int)PmsRepresentation.Int64Array, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetInt64ArrayValue(IDataObject dataObject, uint tag, long[] attrValue, int dicomVr)
@@ -1517,7 +1516,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetSingle(tag, (int)PmsRepresentation.SingleArray, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetSingle(tag, (int)PmsRepresentation.SingleArray, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetSingleArrayValue(IDataObject dataObject, uint tag, float[] attrValue, int dicomVr)
@@ -1537,7 +1536,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetDouble(tag, (int)PmsRepresentation.Double, (int)RepresentationDicom.NotUsed, new double[] { attrValue });
+            ((IDataObjectWriteAccess)dataObject).SetDouble(tag, (int)PmsRepresentation.Double, (int)DicomRepresentation.NotUsed, new double[] { attrValue });
         }
 
         public static void SetDoubleValue(IDataObject dataObject, uint tag, double attrValue, int dicomVr)
@@ -1557,7 +1556,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetDouble(tag, (int)PmsRepresentation.DoubleArray, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetDouble(tag, (int)PmsRepresentation.DoubleArray, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetDoubleArrayValue(IDataObject dataObject, uint tag, double[] attrValue, int dicomVr)
@@ -1579,14 +1578,14 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
             if(attrValue != null)
             {
-                ((IDataObjectWriteAccess)dataObject).SetString(tag, (int)PmsRepresentation.String, (int)RepresentationDicom.NotUsed, new string[] { attrValue });
+                ((IDataObjectWriteAccess)dataObject).SetString(tag, (int)PmsRepresentation.String, (int)DicomRepresentation.NotUsed, new string[] { attrValue });
             }
             else
             {
                 var dataObjectAttributeModify = dataObject as IDataObjectAttributeModify;
                 if (dataObjectAttributeModify != null)
                 {
-                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.String, (int)RepresentationDicom.NotUsed, tag);
+                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.String, (int)DicomRepresentation.NotUsed, tag);
                 }
             }
         }
@@ -1619,7 +1618,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetString(tag, (int)PmsRepresentation.StringArray, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetString(tag, (int)PmsRepresentation.StringArray, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetStringArrayValue(IDataObject dataObject, uint tag, string[] attrValue, int dicomVr)
@@ -1641,14 +1640,14 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
             if (attrValue != null)
             {
-                ((IDataObjectWriteAccess)dataObject).SetDataROID(tag, (int)PmsRepresentation.DataROID, (int)RepresentationDicom.NotUsed, new string[] { attrValue });
+                ((IDataObjectWriteAccess)dataObject).SetDataROID(tag, (int)PmsRepresentation.DataROID, (int)DicomRepresentation.NotUsed, new string[] { attrValue });
             }
             else
             {
                 var dataObjectAttributeModify = dataObject as IDataObjectAttributeModify;
                 if (dataObjectAttributeModify != null)
                 {
-                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.DataROID, (int)RepresentationDicom.NotUsed, tag);
+                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.DataROID, (int)DicomRepresentation.NotUsed, tag);
                 }
             }
         }
@@ -1681,7 +1680,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetDataROID(tag, (int)PmsRepresentation.DataROIDArray, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetDataROID(tag, (int)PmsRepresentation.DataROIDArray, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetDataROIDArrayValue(IDataObject dataObject, uint tag, string[] attrValue, int dicomVr)
@@ -1703,14 +1702,14 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
             if (attrValue != null)
             {
-                ((IDataObjectWriteAccess)dataObject).SetDataObject(tag, (int)PmsRepresentation.DataObject, (int)RepresentationDicom.NotUsed, new IDataObject[] { attrValue });
+                ((IDataObjectWriteAccess)dataObject).SetDataObject(tag, (int)PmsRepresentation.DataObject, (int)DicomRepresentation.NotUsed, new IDataObject[] { attrValue });
             }
             else
             {
                 var dataObjectAttributeModify = dataObject as IDataObjectAttributeModify;
                 if (dataObjectAttributeModify != null)
                 {
-                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.DataObject, (int)RepresentationDicom.NotUsed, tag);
+                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.DataObject, (int)DicomRepresentation.NotUsed, tag);
                 }
             }
         }
@@ -1743,7 +1742,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 throw new ArgumentNullException(nullDataObject);
             }
 
-            ((IDataObjectWriteAccess)dataObject).SetDataObject(tag, (int)PmsRepresentation.DataObjectArray, (int)RepresentationDicom.NotUsed, attrValue);
+            ((IDataObjectWriteAccess)dataObject).SetDataObject(tag, (int)PmsRepresentation.DataObjectArray, (int)DicomRepresentation.NotUsed, attrValue);
         }
 
         public static void SetBulkData(IDataObjectWriteAccess dataObject, uint tag, IBulkData attrValue)
@@ -1755,14 +1754,14 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
             if (attrValue != null)
             {
-                dataObject.SetBulkData(tag, (int)PmsRepresentation.BulkData, (int)RepresentationDicom.NotUsed, new IBulkData[] { attrValue });
+                dataObject.SetBulkData(tag, (int)PmsRepresentation.BulkData, (int)DicomRepresentation.NotUsed, new IBulkData[] { attrValue });
             }
             else
             {
                 var dataObjectAttributeModify = dataObject as IDataObjectAttributeModify;
                 if (dataObjectAttributeModify != null)
                 {
-                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.BulkData, (int)RepresentationDicom.NotUsed, tag);
+                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.BulkData, (int)DicomRepresentation.NotUsed, tag);
                 }
             }
         }
@@ -1804,7 +1803,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 var dataObjectAttributeModify = dataObject as IDataObjectAttributeModify;
                 if (dataObjectAttributeModify != null)
                 {
-                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.BulkData, (int)RepresentationDicom.NotUsed, tag);
+                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.BulkData, (int)DicomRepresentation.NotUsed, tag);
                 }
             }
         }
@@ -2653,7 +2652,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
         public static void SetAttribute(IDataObject dataObject, uint tag, int pmsVR, IDataAttributeValue val, IDataObjectFactory dataObjectFactory)
         {
-            SetAttribute(dataObject, tag, pmsVR, (int)RepresentationDicom.NotUsed, val, dataObjectFactory, null);
+            SetAttribute(dataObject, tag, pmsVR, (int)DicomRepresentation.NotUsed, val, dataObjectFactory, null);
         }
 
         /* Get parameters from IDataAttributeValue and sets to dataobject */
@@ -3632,7 +3631,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
             IDataAttribute attr = null;
 
             pmsVR = (int)PmsRepresentation.NotUsed;
-            dicomVR = (int)RepresentationDicom.NotUsed;
+            dicomVR = (int)DicomRepresentation.NotUsed;
 
             IDataObjectDictionaryAccess dictAccess = inObject as IDataObjectDictionaryAccess;
 
