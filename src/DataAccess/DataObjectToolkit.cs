@@ -29,12 +29,12 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
         {
             string ourAssemblyName = typeof (DataObjectToolkit).Assembly.FullName;
             int index = ourAssemblyName.IndexOf(',');
-            string biuldingBlockAssemblyName = 
+            string buildingBlockAssemblyName = 
                 "Zentevik.EvvaVex.Private.Base" + ourAssemblyName.Substring(index);
 
-            Assembly building_block_assembly = Assembly.Load(biuldingBlockAssemblyName);
+            Assembly buildingBlockAssembly = Assembly.Load(buildingBlockAssemblyName);
             Type bulkDataUtil = 
-                building_block_assembly.GetType("Zentevik.EvvaVex.Private.Base.DataAccess.Bulk.BulkDataUtil");
+                buildingBlockAssembly.GetType("Zentevik.EvvaVex.Private.Base.DataAccess.Bulk.BulkDataUtil");
             Type[] types = new Type[] {typeof (IBulkData), typeof (IBulkData)};
             MethodInfo copyMethod = bulkDataUtil.GetMethod(
                 "BulkDataCopyTo",
