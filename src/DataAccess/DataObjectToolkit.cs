@@ -80,7 +80,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
             if (dataObject is IDataObjectDictionaryAccess)
             {
                 failed = true;
-                PmsRepresentation rep = Representation.GetStoredPMSRepresentation((IDataObjectDictionaryAccess)dataObject, tag);
+                PmsRepresentation rep = Representation.GetStoredPMSRepresentation(dataObject, tag);
                 switch (rep)
                 {
                     case PmsRepresentation.UInt32:
@@ -116,7 +116,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
                 if (dad != null)
                 {
-                    rep = (PmsRepresentation)((short)dad.Representation);
+                    rep = (PmsRepresentation)dad.Representation;
                     failed = true;
                 }
 
@@ -2353,7 +2353,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 GetStoredVRInformation(readAccess, tag, out pmsVR, out dicomVR);
                 if (pmsVR == (int)PmsRepresentation.DataObjectArray || pmsVR == (int)PmsRepresentation.DataObject)
                 {
-                    CopyDataObjectAttribute((IDataObject)readAccess, tag, pmsVR, dicomVR, (IDataObject)writeAccess, modify, dataDictionary, brokerContext);
+                    CopyDataObjectAttribute(readAccess, tag, pmsVR, dicomVR, writeAccess, modify, dataDictionary, brokerContext);
                 }
                 else
                 {
@@ -2439,7 +2439,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                                 (cluster != null)
                             )
                             {
-                                IBulkData bulkData = GetBulkDataValue((IDataObject)readAccess, tag);
+                                IBulkData bulkData = GetBulkDataValue(readAccess, tag);
 
                                 if (bulkData != null)
                                 {
@@ -3637,8 +3637,8 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
             if (dictAccess != null)
             {
-                pmsVR = ((IDataObjectDictionaryAccess)inObject).GetPMSRepresentation(requiredTag);
-                dicomVR = ((IDataObjectDictionaryAccess)inObject).GetDICOMRepresentation(requiredTag);
+                pmsVR = dictAccess.GetPMSRepresentation(requiredTag);
+                dicomVR = dictAccess.GetDICOMRepresentation(requiredTag);
             }
             else
             {
@@ -3680,7 +3680,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
                     if (val != null)
                     {
-                        SetAttribute((IDataObject)(IDataObjectWriteAccess)toDataObject, thisTag, pmsVR, dicomVR, val, dataObjectFactory, dataDictionary);
+                        SetAttribute(toDataObject, thisTag, pmsVR, dicomVR, val, dataObjectFactory, dataDictionary);
                     }
                     else
                     {
