@@ -159,7 +159,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
 
       if (container is IDataObjectDictionaryAccess)
       {
-        return (PmsRepresentation)(short)(container as IDataObjectDictionaryAccess).GetPMSRepresentation(tag);
+        return (PmsRepresentation)(container as IDataObjectDictionaryAccess).GetPMSRepresentation(tag);
       }
 
       IDataAttributeValue attVal = container.GetAttributeValue(tag);
@@ -984,7 +984,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
         return true;
       }
 
-      if (pmsVR == (int)Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
+      if (pmsVR == Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
       {
         return true;
       }
@@ -1010,7 +1010,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
         return true;
       }
 
-      if (dicomVR == (int)Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
+      if (dicomVR == Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
       {
         return notSetIsValid;
       }
@@ -1036,7 +1036,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
         return true;
       }
 
-      if (pmsVR == (int)Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
+      if (pmsVR == Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
       {
         return notSetIsValid;
       }
@@ -1184,8 +1184,8 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
     public static bool ConflictingDicomVR(int actualDicomVR, int definitionDicomVR)
     {
       bool noConfictingWithDefinition;
-      if ((actualDicomVR == definitionDicomVR) || (actualDicomVR == (int)Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET) ||
-           (definitionDicomVR == (int)Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET) ||
+      if ((actualDicomVR == definitionDicomVR) || (actualDicomVR == Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET) ||
+           (definitionDicomVR == Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET) ||
            (definitionDicomVR == Interfaces.DataAccess.DataObject.ValueRepresentation.DVR_LIST_WILDCARD))
       {
         noConfictingWithDefinition = true;
@@ -1229,8 +1229,8 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
     public static bool ConflictingPmsVR(int actualPmsVR, int definitionPmsVR)
     {
       bool noConfictingWithDefinition;
-      if ((actualPmsVR == definitionPmsVR) || (actualPmsVR == (int)Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET) ||
-           (definitionPmsVR == (int)Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET) ||
+      if ((actualPmsVR == definitionPmsVR) || (actualPmsVR == Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET) ||
+           (definitionPmsVR == Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET) ||
            (definitionPmsVR == Interfaces.DataAccess.DataObject.ValueRepresentation.PVR_LIST_WILDCARD))
       {
         noConfictingWithDefinition = true;
@@ -1311,7 +1311,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
         }
       }
 
-      if (dicomVR == (int)Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
+      if (dicomVR == Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
       {
         return "<dicomVR not set>";
       }
@@ -1352,7 +1352,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
         return PMSValueRepresentationStrings.pmsVRInterfaceStrings[pmsVR];
       }
 
-      if (pmsVR == (int)Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
+      if (pmsVR == Interfaces.DataAccess.DataObject.ValueRepresentation.NOT_SET)
       {
         return "<pmsVR not set>";
       }
