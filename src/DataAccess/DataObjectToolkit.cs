@@ -3865,7 +3865,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
 
             if (dataObject == null || dataObject.Type == null)
             {
-                thisType = "FOREIGN";
+                thisType = DataAccessConstants.foreign;
             }
             else
             {

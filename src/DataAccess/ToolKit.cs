@@ -230,8 +230,8 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
       }
 
       IDataAttribute returnVal = null;
-      pmsVR = -1;     // means not in use
-      dicomVR = -1;   // means not in use
+      pmsVR = ValueRepresentation.NOT_SET;     // means not in use
+      dicomVR = ValueRepresentation.NOT_SET;   // means not in use
 
       // Do faster through {GD}DataObjectDictionaryAccess iff with Dictionary
       IDataObjectDictionaryAccess inObjectAccess = inObject as IDataObjectDictionaryAccess;
@@ -461,13 +461,13 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
   public sealed class DefaultDicomVRs
   {
     /// <summary> This is the default vr to convert a OwOb list for.</summary>
-    public const int defaultDicomVrForVrOwOb = 13; // (DICOM VR OW) OW=13
+    public const int defaultDicomVrForVrOwOb = ValueRepresentation.DVR_OW; // (DICOM VR OW) OW=13
     /// <summary> This is the default vr to convert a UsSs list for.</summary>
-    public const int defaultDicomVrForVrUsSs = 24; //(DICOM VR US)  US=24
+    public const int defaultDicomVrForVrUsSs = ValueRepresentation.DVR_US; //(DICOM VR US)  US=24
     /// <summary> This is the default vr to convert a UsSsOw list for.</summary>
-    public const int defaultDicomVrForVrUsSsOw = 24; //(DICOM VR US)	US=24
+    public const int defaultDicomVrForVrUsSsOw = ValueRepresentation.DVR_US; //(DICOM VR US)	US=24
     /// <summary> This is the default vr to convert a Wildcard list for.</summary>
-    public const int defaultDicomVrForVrWildcard = 24; //(DICOM VR US)	US=24
+    public const int defaultDicomVrForVrWildcard = ValueRepresentation.DVR_US; //(DICOM VR US)	US=24
   }
 
 
@@ -481,13 +481,13 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess {
   public sealed class DefaultPMSVRs
   {
     /// <summary> This is the default vr to convert a Int16OrByteArray list for.</summary>
-    public const int defaultPMSVrForVrInt16OrByteArray = 2;// (PMS VR Int16Array) Int_16_Array=2
+    public const int defaultPMSVrForVrInt16OrByteArray = ValueRepresentation.PVR_2_INT_16_ARRAY;// (PMS VR Int16Array) Int_16_Array=2
     /// <summary> This is the default vr to convert a UInt16OrInt16 list for.</summary>
-    public const int defaultPMSVrForVrUInt16OrInt16 = 3;// (PMS VR UInt16) U_Int_16=3
+    public const int defaultPMSVrForVrUInt16OrInt16 = ValueRepresentation.PVR_3_U_INT_16;// (PMS VR UInt16) U_Int_16=3
     /// <summary> This is the default vr to convert a UInt16OrInt16Array list for.</summary>
-    public const int defaultPMSVrForVrUInt16OrInt16Array = 4;// (PMS VR UInt16Array) U_Int_16_Array=4
+    public const int defaultPMSVrForVrUInt16OrInt16Array = ValueRepresentation.PVR_4_U_INT_16_ARRAY;// (PMS VR UInt16Array) U_Int_16_Array=4
     /// <summary> This is the default vr to convert a Wildcard list for.</summary>
-    public const int defaultPMSVrForVrWildcard = 3;// (PMS VR UInt16) U_Int_16=3
+    public const int defaultPMSVrForVrWildcard = ValueRepresentation.PVR_3_U_INT_16;// (PMS VR UInt16) U_Int_16=3
   }
 
 

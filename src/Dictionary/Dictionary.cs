@@ -728,7 +728,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
         objectType = null;
       }
       Boolean isNestedObject = false;
-      if ( ( dataDictionary != null ) && ( objectType != null ) && ( !String.Equals( objectType, "FOREIGN",
+      if ( ( dataDictionary != null ) && ( objectType != null ) && ( !String.Equals( objectType, DataAccess.DataAccessConstants.foreign,
         StringComparison.CurrentCultureIgnoreCase ) ) && ( !dataDictionary.HasObjectTypeDefinition( objectType ) ) )
       {
         Zentevik.EvvaVex.Private.Interfaces.DataAccess.InformationModels.IGetNestedObjectTypeDefinition getterIface =
