@@ -206,7 +206,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
     {
      try
      {
-      streamIn.WriteDataObject(stream, (IDataObject)dataObject);
+      streamIn.WriteDataObject(stream, dataObject);
      }
      finally
      {

@@ -56,7 +56,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
 				try
 				{
 					// Get the DataObject from XMLInputStream
-					dataObject = (IDataObject)inputStreamer.ReadDataObject(stream);
+					dataObject = inputStreamer.ReadDataObject(stream);
 				}
 				catch (Exception ex)
 				{
@@ -95,7 +95,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
 				try
 				{
 					// Get the DataObject from XMLInputStream
-					dataObject = (IHierarchicalDataObject)inputStreamer.ReadHierarchicalDataObject(stream);
+					dataObject = inputStreamer.ReadHierarchicalDataObject(stream);
 				}
 				catch (Exception ex)
 				{
@@ -134,7 +134,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
 				try
 				{
 					// Get the DataObject from XMLInputStream
-					dataObject = (IPersistentDataObject)inputStreamer.ReadPersistentDataObject(stream);
+					dataObject = inputStreamer.ReadPersistentDataObject(stream);
 				}
 				catch (Exception ex)
 				{
@@ -173,7 +173,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
                     try
                     {
                         //Get the DataObject from XMLInputStream
-                        dataObject = (IDataObject)textReader.ReadDataObject(tr);
+                        dataObject = textReader.ReadDataObject(tr);
                     }
                     catch (Exception ex)
                     {
@@ -214,7 +214,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
                     try
                     {
                         // Get the DataObject from XMLInputStream
-                        dataObject = (IHierarchicalDataObject)textReader.ReadHierarchicalDataObject(tr);
+                        dataObject = textReader.ReadHierarchicalDataObject(tr);
                     }
                     catch (Exception ex)
                     {
@@ -281,7 +281,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
                     try
                     {
                         // Write the DataObject to XMLFile
-                        streamer.WriteDataObject(stream, (IDataObject)dataObject);
+                        streamer.WriteDataObject(stream, dataObject);
                     }
                     finally
                     {
