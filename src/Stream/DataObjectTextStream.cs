@@ -170,12 +170,12 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
   {
    try
    {
-    IDataObjectOutputStream streamIn = GetTextOutputStreamer(dictionary);
+    IDataObjectOutputStream streamOut = GetTextOutputStreamer(dictionary);
     if (stream != null)
     {
      try
      {
-      streamIn.WritePersistentDataObject(stream, dataObject);
+      streamOut.WritePersistentDataObject(stream, dataObject);
      }
      finally
      {
@@ -201,12 +201,12 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
   {
    try
    {
-    IDataObjectOutputStream streamIn = GetTextOutputStreamer(dictionary);
+    IDataObjectOutputStream streamOut = GetTextOutputStreamer(dictionary);
     if (stream != null)
     {
      try
      {
-      streamIn.WriteDataObject(stream, dataObject);
+      streamOut.WriteDataObject(stream, dataObject);
      }
      finally
      {
@@ -232,12 +232,12 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
   {
    try
    {
-    IDataObjectOutputStream streamIn = GetTextOutputStreamer(dictionary);
+    IDataObjectOutputStream streamOut = GetTextOutputStreamer(dictionary);
     if (stream != null)
     {
      try
      {
-      streamIn.WriteDataObject(stream, dataObject);
+      streamOut.WriteDataObject(stream, dataObject);
      }
      finally
      {
@@ -262,11 +262,11 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
   {
    try
    {
-    IDataObjectOutputTextWriter streamIn = GetTextOutputWriter(dictionary);
+    IDataObjectOutputTextWriter streamOut = GetTextOutputWriter(dictionary);
     StringBuilder buffer = new StringBuilder(2048);
     using (TextWriter writer = new StringWriter(buffer))
     {
-     streamIn.WriteDataObject(writer, dataObject);
+     streamOut.WriteDataObject(writer, dataObject);
     }
 
     return buffer.ToString();
@@ -287,11 +287,11 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
   {
    try
    {
-    IDataObjectOutputTextWriter streamIn = GetTextOutputWriter(dictionary);
+    IDataObjectOutputTextWriter streamOut = GetTextOutputWriter(dictionary);
     StringBuilder buffer = new StringBuilder(2048);
     using (TextWriter writer = new StringWriter(buffer))
     {
-     streamIn.WriteHierarchicalDataObject(writer, dataObject);
+     streamOut.WriteHierarchicalDataObject(writer, dataObject);
     }
 
     return buffer.ToString();
@@ -312,11 +312,11 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
   {
    try
    {
-    IDataObjectOutputTextWriter streamIn = GetTextOutputWriter(dictionary);
+    IDataObjectOutputTextWriter streamOut = GetTextOutputWriter(dictionary);
     StringBuilder buffer = new StringBuilder(2048);
     using (TextWriter writer = new StringWriter(buffer))
     {
-     streamIn.WritePersistentDataObject(writer, dataObject);
+     streamOut.WritePersistentDataObject(writer, dataObject);
     }
 
     return buffer.ToString();
