@@ -409,9 +409,9 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
                 // Heap Allocations
                 StringBuilder strBuilder = new StringBuilder(2048);
                 // Enclose in using TextWriter to ensure that it will be disposed.
-                using (TextWriter tr = new StringWriter(strBuilder))
+                using (TextWriter writer = new StringWriter(strBuilder))
                 {
-                    textWriter.WriteDataObject(tr, dataObject);
+                    textWriter.WriteDataObject(writer, dataObject);
                 }
                 return strBuilder.ToString();
             }
@@ -440,9 +440,9 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
                 // Heap Allocations
                 StringBuilder strBuilder = new StringBuilder(2048);
                 // Enclose in using TextWriterto ensure that it will be disposed.
-                using (TextWriter tr = new StringWriter(strBuilder))
+                using (TextWriter writer = new StringWriter(strBuilder))
                 {
-                    textWriter.WriteHierarchicalDataObject(tr, dataObject);
+                    textWriter.WriteHierarchicalDataObject(writer, dataObject);
                 }
                 return strBuilder.ToString();
             }
@@ -471,9 +471,9 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
                 // Heap Allocations
                 StringBuilder strBuilder = new StringBuilder(2048);
                 // Enclose in using TextWriterto ensure that it will be disposed.
-                using (TextWriter tr = new StringWriter(strBuilder))
+                using (TextWriter writer = new StringWriter(strBuilder))
                 {
-                    textWriter.WritePersistentDataObject(tr, dataObject);
+                    textWriter.WritePersistentDataObject(writer, dataObject);
                 }
                 return strBuilder.ToString();
             }
@@ -500,20 +500,20 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
         private static IDataObjectOutputStream GetXMLOutputStreamer(IDataDictionary dictionary, string stylesheet)
         {
             // Declare the dictionary to be used
-            IDataDictionary dictionaryM;
+            IDataDictionary dictionaryNotNull;
             // Code to choose dictionary
             if (dictionary == null)
             {
-                dictionaryM = Dictionary.Dictionary.CompleteMultiDictionary;
+                dictionaryNotNull = Dictionary.Dictionary.CompleteMultiDictionary;
             }
             else
             {
-                dictionaryM = dictionary;
+                dictionaryNotNull = dictionary;
             }
             IDataObjectOutputStream outputStreamer = (IDataObjectOutputStream)XmlStreamerBroker.CreateInstance("IDataObjectOutputStream");
             // Initialize the settings for the output Stream
             IDataObjectOutputStreamCtl outputStreamerSettings = (IDataObjectOutputStreamCtl)outputStreamer;
-            outputStreamerSettings.Dictionary = dictionaryM;
+            outputStreamerSettings.Dictionary = dictionaryNotNull;
             outputStreamerSettings.IsUsingHexForBulk = true;
             outputStreamerSettings.IsWritingAttributeNames = true;
             ((IDataObjectOutputXMLWriter)outputStreamer).StyleSheet = stylesheet;
@@ -522,21 +522,21 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Stream
         private static IDataObjectOutputTextWriter GetXMLOutputTextWriter(IDataDictionary dictionary, string stylesheet)
         {
             // Declare the dictionary to be used
-            IDataDictionary dictionaryM;
+            IDataDictionary dictionaryNotNull;
             // Code to choose dictionary
             if (dictionary == null)
             {
-                dictionaryM = Dictionary.Dictionary.CompleteMultiDictionary;
+                dictionaryNotNull = Dictionary.Dictionary.CompleteMultiDictionary;
             }
             else
             {
-                dictionaryM = dictionary;
+                dictionaryNotNull = dictionary;
             }
             IDataObjectOutputTextWriter outputStreamer = (IDataObjectOutputTextWriter)XmlStreamerBroker.CreateInstance("IDataObjectOutputTextWriter");
             // Initialize the settings for the output Stream
             IDataObjectOutputStreamCtl outputStreamerSettings = (IDataObjectOutputStreamCtl)outputStreamer;
             // Set the settings for the output streamer
-            outputStreamerSettings.Dictionary = dictionaryM;
+            outputStreamerSettings.Dictionary = dictionaryNotNull;
             outputStreamerSettings.IsUsingHexForBulk = true;
             outputStreamerSettings.IsWritingAttributeNames = true;
             ((IDataObjectOutputXMLWriter)outputStreamer).StyleSheet = stylesheet;
