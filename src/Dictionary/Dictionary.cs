@@ -237,7 +237,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
           {
             if ( Dictionary.apimDictionary == null )
             {
-              Dictionary.apimDictionary = Dictionary.DataDictionaryFactory.CreateDataDictionary( null, aPimInfoModel,
+              Dictionary.apimDictionary = Dictionary.DataDictionaryFactory.CreateDataDictionary( null, apimInfoModel,
                 Zentevik.EvvaVex.Private.InformationModels.InfoModelResourceLocator.assembly );
             }
           }
@@ -259,7 +259,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
           {
             if ( Dictionary.afimDictionary == null )
             {
-              Dictionary.afimDictionary = Dictionary.DataDictionaryFactory.CreateDataDictionary( null, applFramewrkInfoModel,
+              Dictionary.afimDictionary = Dictionary.DataDictionaryFactory.CreateDataDictionary( null, applicationFrameworkInfoModel,
                 Zentevik.EvvaVex.Private.InformationModels.InfoModelResourceLocator.assembly );
             }
           }
@@ -335,10 +335,10 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
     private static readonly string pimInfoModel =
       Path.Combine( @"InformationModels\Performer", "PIMDataDictionaryIndex.apf" );
 
-    private static readonly string aPimInfoModel =
+    private static readonly string apimInfoModel =
       Path.Combine( @"InformationModels", "Apim", "ApimDataDictionaryIndex.apf" );
 
-    private static readonly string applFramewrkInfoModel =
+    private static readonly string applicationFrameworkInfoModel =
       Path.Combine( @"InformationModels", "ApplicationFramework", "ApplicationFrameworkDataDictionaryIndex.apf" );
 
     private static readonly string dataHandlingInfoModel =
@@ -647,7 +647,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
           return def;
         }
 
-        String test = columnName.Trim().ToUpper( CultureInfo.InvariantCulture );
+        String extendedColumnName = columnName.Trim().ToUpper( CultureInfo.InvariantCulture );
         Dictionary<string, IDataAttributeDefinition> extendedDictionaryNames = null;
         if ( !extendedDictionaries.TryGetValue( dictionary, out extendedDictionaryNames ) )
         {
@@ -660,7 +660,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
           dictionaries[dictionary] = extendedDictionaryNames;
         }
 
-        extendedDictionaryNames.TryGetValue( test, out def );
+        extendedDictionaryNames.TryGetValue( extendedColumnName, out def );
         return def;
       }
     }//method GetAttributeDefinition
