@@ -4,7 +4,6 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dicom
   using System.Text;
   using System.Diagnostics;
 
-  using IConfigurationAccessLayer = Zentevik.EvvaVex.Private.Interfaces.Config.Setting.IConfigurationAccessLayer;
   using Base = Zentevik.EvvaVex.Public.Utilities.Base;
 
   /// <summary> DICOM UID Generator class. Class generator is inspired by java UIDGenerator class.
@@ -98,7 +97,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dicom
           if (!initialized)
           {
             //Finds the creator through the class factory
-            IConfigurationAccessLayer cal = (IConfigurationAccessLayer)Base.Factory.CreateInstance("IConfigurationAccessLayer");
+            Base.Factory.CreateInstance("IConfigurationAccessLayer");
           }
 
           if (!initialized)
