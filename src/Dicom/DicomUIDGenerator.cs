@@ -105,7 +105,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dicom
             // This should not happen. Do notify if it happens.
             throw new Public.Exceptions.FailException("The class DicomUIDGenerator is not initialized. (When you are just testing then add an Init(x,y) in your test)");
           }
-          long timestamp = Math.Max((DateTime.UtcNow.Ticks - 621355968000000000L) / 10000L, lastUniqueTimestamp); // Begin to count from 1.1.1970 (UTC), never going back
+          long timestamp = Math.Max((DateTime.UtcNow.Ticks - DateTime.UnixEpoch.Ticks) / TimeSpan.TicksPerMillisecond, lastUniqueTimestamp); // Begin to count from 1.1.1970 (UTC), never going back
 
           StringBuilder uidBuf = new StringBuilder(uidPrefix);
           uidBuf.Append(timestamp);
