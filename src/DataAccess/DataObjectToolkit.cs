@@ -1803,7 +1803,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.DataAccess{
                 var dataObjectAttributeModify = dataObject as IDataObjectAttributeModify;
                 if (dataObjectAttributeModify != null)
                 {
-                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.BulkData, (int)DicomRepresentation.NotUsed, tag);
+                    SetAttributeNoValue(dataObjectAttributeModify, (int)PmsRepresentation.BulkData, dicomVr, tag);
                 }
             }
         }
