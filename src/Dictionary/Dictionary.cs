@@ -613,7 +613,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
     /// <returns>The data attribute definition.</returns>
     public static IDataAttributeDefinition GetAttributeDefinition( String columnName, IDataDictionary dictionary, bool expensiveFallback )
     {
-      if ( dictionary == null )
+      if ( ( dictionary == null ) || ( columnName == null ) )
       {
         return null;
       }
