@@ -113,12 +113,12 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Config
 
     public void Init(string dataObjectType)
     {
-      inObject.Init( dataObjectType );
+      throw new NotSupportedException( "The configuration data object is read-only" );
     }
 
     public void InitFrom(IDataObject dataObject)
     {
-      inObject.InitFrom( dataObject );
+      throw new NotSupportedException( "The configuration data object is read-only" );
     }
 
     public bool IsKindOfType(string anObjectType)
