@@ -179,12 +179,12 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dicom
 
       uidPrefixBuf.Append(equipmentDeviceSerialNumber);
       uidPrefixBuf.Append('.');
-      initialized = true;
       uidPrefixBuf.Append(MIP);
       uidPrefixBuf.Append('.');
       uidPrefixBuf.Append(pid);
       uidPrefixBuf.Append('.');
       uidPrefix = uidPrefixBuf.ToString();
+      initialized = true;
     }
   }
 }
