@@ -620,7 +620,7 @@ namespace Zentevik.EvvaVex.Public.Base.Foundation.ToolKit.Dictionary
 
       IDataAttributeDefinition def = null;
 
-      if ( ( columnName != null ) && columnName.StartsWith( "T0x" ) )
+      if ( columnName.StartsWith( "T0x" ) )
       {
         uint tag = Convert.ToUInt32( columnName.Substring( 3 ), 16 );
         def = dictionary[tag];
